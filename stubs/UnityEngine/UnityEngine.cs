@@ -171,7 +171,7 @@ namespace UnityEngine
 
         public bool active { get; set; } = true;
 
-        public bool activeInHierarchy => active && (transform.m_Parent == null || transform.m_Parent.gameObject.activeInHierarchy);
+        internal bool activeInHierarchy => active && (transform.m_Parent == null || transform.m_Parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value) => active = value;
 
