@@ -39,6 +39,8 @@ public class Falling : MonoBehaviour
 
     private bool m_SwapRequested = false;
     float m_SwapLock = 0f;
+    int m_SwapFrame = -1;
+    int m_GuiFrame = -1;
     public float m_DashLock = 0f;
 
     bool m_DackRecharging = false;
@@ -107,7 +109,11 @@ public class Falling : MonoBehaviour
             }
         }
 
-        m_HadJustSwaped = false;
+        // A swap made by the other player's Update this frame stays marked until the next frame.
+        if (m_SwapFrame != Time.frameCount)
+        {
+            m_HadJustSwaped = false;
+        }
 
         if(m_HasTouchedBottom == false)
         {
@@ -173,6 +179,7 @@ public class Falling : MonoBehaviour
     public void SawpPlayers()
     {
         m_HadJustSwaped = true;
+        m_SwapFrame = Time.frameCount;
         m_SwapLock = m_CooldownSwap;
         m_SwapRequested = false;
 
@@ -202,11 +209,17 @@ public class Falling : MonoBehaviour
 
  
     /// <summary>
-    /// OnGUI can run several times per frame, so the lock and the gathered input may change more
-    /// than once per frame.
+    /// OnGUI can run several times per frame, so only its first call in a frame changes the lock and
+    /// gathers input.
     /// </summary>
     void OnGUI()
     {
+        if (m_GuiFrame == Time.frameCount)
+        {
+            return;
+        }
+        m_GuiFrame = Time.frameCount;
+
         m_SwapLock -= Time.deltaTime;
         if (m_IsPlayerOne)
         {

@@ -118,7 +118,10 @@ public class GameTests
     {
         Game();
         Hold("HorizontalP1", "HorizontalP2", "VerticalP1");
-        Scenes.Run(120);
+        // Half a second at m_MoveSpeed 3, however many GUI events each frame has.
+        Scenes.Run(30);
+        Assert.Equal(-3.5, X(one), 0.1);
+        Scenes.Run(90);
         Assert.Equal(-2, X(one), 0.1);
         Assert.Equal(5.5, X(two), 0.1);
         Assert.Equal(-12, Y(two), 0.2);

@@ -70,6 +70,7 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
+        public static int frameCount { get; internal set; }
     }
 
     public static class Input
@@ -355,18 +356,20 @@ namespace UnityEngine
             s_Touching.Clear();
             Input.axes.Clear();
             Time.time = 0;
+            Time.frameCount = 0;
             Application.loadedLevelName = "";
             Application.s_LevelToLoad = null;
         }
 
         /// <summary>
         /// One frame: Awake and Start for new scripts, FixedUpdate, triggers, Update, due coroutines,
-        /// OnGUI, then what Destroy or a level load removes.
+        /// OnGUI once per GUI event (a layout and a repaint), then what Destroy or a level load removes.
         /// </summary>
         public static void Frame(float deltaTime)
         {
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
+            Time.frameCount++;
             MonoBehaviour[] scripts = Object.FindObjectsOfType<MonoBehaviour>();
             foreach (MonoBehaviour script in scripts.Where(s => !s.m_Awoken))
             {
@@ -386,6 +389,7 @@ namespace UnityEngine
                 s_Coroutines.Remove(waiting);
                 Resume(waiting.owner, waiting.routine);
             }
+            SendAll(scripts, "OnGUI");
             SendAll(scripts, "OnGUI");
 
             if (Application.s_LevelToLoad != null)
