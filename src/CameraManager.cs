@@ -30,11 +30,11 @@ public class CameraManager : MonoBehaviour
 
         // The drop per second is the base speed plus GameControler's extra speed, e.g. 5 + 1 gives
         // 6 units per second.
-        Vector3 c = new Vector3(0, -1 * (m_BaseFallSpeed + GameControler.instance.GetExtraSpeed()), 0);
-        m_TargetPosition = gameObject.transform.position + c;
+        Vector3 fallStep = new Vector3(0, -1 * (m_BaseFallSpeed + GameControler.instance.GetExtraSpeed()), 0);
+        m_TargetPosition = gameObject.transform.position + fallStep;
 
         Vector3 towardTarget = m_TargetPosition - gameObject.transform.position;
-        // The difference is exactly c, so this simply moves by c times deltaTime.
+        // The difference is exactly fallStep, so this simply moves by fallStep times deltaTime.
         gameObject.transform.position += towardTarget * Time.deltaTime;
     }
 }

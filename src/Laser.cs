@@ -82,20 +82,20 @@ public class Laser : MonoBehaviour
         // beam keeps its last length.
         if (Physics.Raycast(transform.position, transform.right, out hit, 100))
         {
-            GameObject c;
+            GameObject beam;
             if (color == ObjectColor.Bleu)
             {
-                 c = transform.Find("Blue").gameObject;
+                 beam = transform.Find("Blue").gameObject;
             }
             else
             {
-                 c = transform.Find("Rose").gameObject;
+                 beam = transform.Find("Rose").gameObject;
             }
-                Vector3 v = c.transform.localScale;
+                Vector3 scale = beam.transform.localScale;
             // The beam length comes from the hit distance divided by 50, e.g. a hit at 25 units
             // gives a y scale of 0.5.
-            v.y = hit.distance / 50f;
-            c.transform.localScale = v;
+            scale.y = hit.distance / 50f;
+            beam.transform.localScale = scale;
         }
     }
 }
