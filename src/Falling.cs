@@ -149,7 +149,7 @@ public class Falling : MonoBehaviour
             horizontaltarget = m_horizontalMove * m_MoveSpeed;
             // The input gathered in OnGUI is cleared after each use, so it never carries over to
             // the next frame.
-            m_horizontalMove -= m_horizontalMove;
+            m_horizontalMove = 0;
 
             // The fall speed matches the camera's extra speed, so the player keeps pace with the
             // scrolling view.
